@@ -74,9 +74,9 @@ namespace DevExpress.Mobile.DataGrid {
                 case ListChangedType.ItemAdded:
                     return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, bindingList[e.NewIndex], e.NewIndex);
                 case ListChangedType.ItemDeleted:
-                    // The removed item is no longer in the list, so only its old index is passed,
-                    // with null as the item.
-                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (object)null, e.OldIndex);
+                    // The removed item is no longer in the list, so only its index (NewIndex) is
+                    // passed, with null as the item.
+                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (object)null, e.NewIndex);
                 case ListChangedType.ItemMoved:
                     return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, bindingList[e.NewIndex], e.NewIndex, e.OldIndex);
                 case ListChangedType.Reset:
@@ -84,7 +84,7 @@ namespace DevExpress.Mobile.DataGrid {
                 default:
                     // Any other change type, such as ItemChanged, is sent as Replace with the item
                     // now at NewIndex and no old item.
-                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, bindingList[e.NewIndex], null, e.OldIndex);
+                    return new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, bindingList[e.NewIndex], null, e.NewIndex);
             }
         }
     }

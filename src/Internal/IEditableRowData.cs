@@ -59,3 +59,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         #endregion
     }
 }
+namespace DevExpress.Mobile.DataGrid.Internal {
+    public interface IEditableRowData : IRowData {
+        void SetFieldValue(string fieldName, object value);
+    }
+    public delegate void CreateUnboundFieldFunctionEventHandler(object sender, CreateUnboundFieldFunctionEventArgs e);
+}

@@ -41,7 +41,13 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             List<GridColumn> sortedColumns = null;
             if(Columns != null && sortOrder != DevExpress.Data.ColumnSortOrder.None)
                 sortedColumns = SortedColumns(sender.SortIndex);
-            if(sortedColumns.Count == 0)
+            if(sortedColumns == null) {
+                // A cleared column leaves the keys; the others are renumbered in their sort order.
+                sender.SetInternalSortSettings(-1, sortOrder);
+                sortedColumns = SortedColumns(-1);
+                for(int i = 0; i < sortedColumns.Count; i++) sortedColumns[i].SetInternalSortSettings(i, sortedColumns[i].SortOrder);
+            }
+            else if(sortedColumns.Count == 0)
                 sender.SetInternalSortSettings(0, sortOrder);
             else
                 sender.SetInternalSortSettings(sortedColumns[sortedColumns.Count - 1].SortIndex + 1, sortOrder);

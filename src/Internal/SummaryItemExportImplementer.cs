@@ -41,12 +41,12 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         public object SummaryValue { get; private set; }
         public string ShowInColumnFooterName { get; private set; }
         /// <summary>
-        /// Searches the group's summaries for one with the same field name, summary value and
+        /// Searches the group's summaries for one with the same field name, summary type and
         /// display format. Returns null when nothing matches.
         /// </summary>
         public object GetSummaryValueByGroupId(int groupId) {
             foreach(GridColumnSummary summaryItem in gridView.GetGroupInfo(groupId).Summaries) {
-                if(summaryItem.FieldName == FieldName && summaryItem.SummaryValue == gridSummaryItem.SummaryValue && summaryItem.DisplayFormat == DisplayFormat)
+                if(summaryItem.FieldName == FieldName && summaryItem.Type == gridSummaryItem.Type && summaryItem.DisplayFormat == DisplayFormat)
                     return summaryItem.SummaryValue;
             }
             return null;

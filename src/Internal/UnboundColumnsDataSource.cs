@@ -324,8 +324,11 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 
         int sortTransactionCount;
         public void BeginSort() {
+            sortTransactionCount++;
         }
         public void EndSort() {
+            if(--sortTransactionCount == 0)
+                valuesCache.Clear();
         }
 
         /// <summary>

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using DevExpress.Mobile;
+using DevExpress.Mobile.Core;
+using DevExpress.Mobile.DataGrid;
+using DevExpress.Mobile.DataGrid.Internal;
+using StandInPlatform;
+using Xamarin.Forms;
+using Xunit;
+
+public class ViewTests {
+    public class Item {
+        public string Name { get; set; }
+        public decimal Price { get; set; }
+        public DateTime Date { get; set; }
+        public bool Active { get; set; }
+        public int Kind { get; set; }
+    }
+    static readonly object[] kinds = { new { Code = 1, Title = "One" }, new { Code = 2, Title = "Two" } };
+    // The app's main thread: summaries computed off it come back to it, and run while a test waits.
+    class MainThread : SynchronizationContext {
+        readonly BlockingCollection<Action> posted = new BlockingCollection<Action>();
+        public override void Post(SendOrPostCallback callback, object state) { posted.Add(() => callback(state)); }
+        public void RunUntil(Func<bool> done) {
+            Action action;
+            while(!done() && posted.TryTake(out action, 3000))
+                action();
+        }
+    }
+    static readonly MainThread mainThread = new MainThread();
+    static GridControl Show(params Item[] items) {
+        SynchronizationContext.SetSynchronizationContext(mainThread);
+        Forms.Init();
+        var grid = new GridControl { ItemsSource = items.ToList() };
+        grid.Columns.Add(new TextColumn { FieldName = "Name" });
+        grid.Columns.Add(new NumberColumn { FieldName = "Price", DisplayFormat = "{0:N2}" });
+        grid.Columns.Add(new DateColumn { FieldName = "Date", DisplayFormat = "{0:yyyy-MM-dd}" });
+        grid.Columns.Add(new SwitchColumn { FieldName = "Active" });
+        grid.Columns.Add(new PickerColumn { FieldName = "Kind", ItemsSource = kinds, DisplayMember = "Title", ValueMember = "Code" });
+        Platform.Show(new ContentPage { Content = grid });
+        return grid;
+    }
+    static Item[] Items() {
+        return new[] {
+            new Item { Name = "pen", Price = 1.5m, Date = new DateTime(2020, 1, 2), Active = true, Kind = 2 },
+            new Item { Name = "cup", Price = 1234m, Date = new DateTime(2021, 3, 4), Kind = 1 },
+            new Item { Name = "box", Price = 7m, Date = new DateTime(2021, 3, 4), Kind = 1 }
+        };
+    }
+    static IEnumerable<T> Find<T>(Element element) {
+        foreach(Element child in ((IElementController)element).LogicalChildren) {
+            if(child is T)
+                yield return (T)(object)child;
+            foreach(T item in Find<T>(child))
+                yield return item;
+        }
+    }
+    static string Texts(Element element) {
+        return string.Join("|", Find<Label>(element).Select(label => label.Text));
+    }
+    // What each row in view shows, top to bottom.
+    static string[] Rows(GridControl grid) {
+        return Find<RowsLayout>(grid).Single().Children.OrderBy(row => row.Y).Select(Texts).ToArray();
+    }
+
+    [Fact]
+    public void RowsShowEveryColumnKindFormatted() {
+        GridControl grid = Show(Items());
+        grid.Columns["Price"].SortOrder = DevExpress.Data.ColumnSortOrder.Descending;
+        Assert.Equal("Name||Price|▼|Date||Active||Kind|", Texts(Find<HeadersContainer>(grid).Single()));
+        Assert.Equal(new[] { "cup|1,234.00|2021-03-04|✗|One", "box|7.00|2021-03-04|✗|One", "pen|1.50|2020-01-02|✓|Two" }, Rows(grid));
+        grid.SelectedRowHandle = 1;
+        Color selected = DevExpress.Mobile.DataGrid.Theme.ThemeManager.Theme.CellCustomizer.SelectionColor;
+        Assert.Equal(new[] { false, true, false }, Find<RowContainer>(grid).OrderBy(row => row.Y).Select(row => row.Children.All(cell => cell.BackgroundColor == selected)));
+    }
+    [Fact]
+    public void RowsInViewFollowTheScrollAndComeBackWhenFewer() {
+        GridControl grid = Show(Enumerable.Range(0, 100).Select(i => new Item { Name = "n" + i }).ToArray());
+        ScrollView scroll = Find<ScrollView>(grid).Single();
+        Platform.Scroll(scroll, 400);
+        string[] rows = Rows(grid).Select(row => row.Split('|')[0]).ToArray();
+        Assert.Equal(Enumerable.Range(10, 19).Select(i => "n" + i), rows);
+        grid.Columns["Name"].AutoFilterValue = "n9";
+        Assert.Equal(0, scroll.ScrollY);
+        Assert.Equal(new[] { "n9", "n90", "n91" }, Rows(grid).Take(3).Select(row => row.Split('|')[0]));
+    }
+    [Fact]
+    public void GroupRowsShowCaptionValueAndSummary() {
+        GridControl grid = Show(Items());
+        grid.GroupSummaries.Add(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Sum });
+        grid.Columns["Date"].IsGrouped = true;
+        mainThread.RunUntil(() => !Rows(grid).Any(row => row.Contains("(null)")));
+        Assert.Equal(new[] { "Date: 2020-01-02|Sum=1.50", "pen|1.50|2020-01-02|✓|Two", "Date: 2021-03-04|Sum=1,241.00", "cup|1,234.00|2021-03-04|✗|One", "box|7.00|2021-03-04|✗|One" }, Rows(grid));
+    }
+    [Fact]
+    public void FilterRowFiltersByEachColumnKindAndClears() {
+        GridControl grid = Show(Items());
+        View panel = (View)Find<EditCellView>(grid).First().Parent;
+        Assert.False(panel.IsVisible);
+        grid.IsAutoFilterPanelVisible = true;
+        Assert.True(panel.IsVisible);
+        List<IBaseEdit> editors = Find<EditCellView>(grid).Select(cell => cell.Editor).ToList();
+        var picker = (Picker)editors[4].Editor;
+        var filters = new Action<bool>[] {
+            on => ((Entry)editors[0].Editor).Text = on ? "cu" : "",
+            on => ((Entry)editors[1].Editor).Text = on ? "7" : "",
+            on => ((DateEditorWrapper)editors[2].Editor).Date = on ? new DateTime(2021, 3, 4) : (DateTime?)null,
+            on => ((CheckEdit)editors[3].Editor).IsChecked = on ? (bool?)true : null,
+            on => picker.SelectedIndex = on ? picker.Items.IndexOf("One") : 0
+        };
+        var names = new[] { "cup", "box", "cup,box", "pen", "cup,box" };
+        for(int i = 0; i < filters.Length; i++) {
+            filters[i](true);
+            Assert.Equal(names[i], string.Join(",", Rows(grid).Select(row => row.Split('|')[0])));
+            filters[i](false);
+            Assert.Equal(3, Rows(grid).Length);
+        }
+    }
+    [Fact]
+    public void SummaryRowShowsTotalsUnderTheirColumns() {
+        GridControl grid = Show(Items());
+        grid.TotalSummaries.Add(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Sum });
+        grid.TotalSummaries.Add(new GridColumnSummary { FieldName = "Name", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Count });
+        List<HeaderView> headers = Find<HeaderView>(grid).ToList();
+        Func<string[]> totals = () => Find<TotalSummaryView>(grid).Select(Texts).ToArray();
+        mainThread.RunUntil(() => totals().SequenceEqual(new[] { "Count=3", "Sum=1,242.50" }));
+        Assert.Equal(new[] { "Count=3", "Sum=1,242.50" }, totals());
+        Assert.Equal(new[] { headers[0].X, headers[1].X }, Find<TotalSummaryView>(grid).Select(view => view.X));
+    }
+    [Fact]
+    public void GridWarnsWhenPlatformWasNotInitialized() {
+        Platform.Start();
+        GlobalServices.Instance.RemoveService<IGestureRecognizerService>();
+        var grid = new GridControl();
+        Platform.Show(new ContentPage { Content = grid });
+        Forms.Init();
+        GridControl initialized = Show();
+        Assert.Single(grid.Children, view => view.BackgroundColor == Color.Red);
+        Assert.DoesNotContain(initialized.Children, view => view.BackgroundColor == Color.Red);
+    }
+}
