@@ -112,10 +112,14 @@ namespace DevExpress.Mobile.DataGrid {
         /// The DisplayMember of the item in ItemsSource whose ValueMember equals the row's value.
         /// </summary>
         public override object GetFormattedFieldValue(IRowData row) {
-            object value = row.GetFieldValue(FieldName);
-            foreach(object item in ItemsSource) {
-                if(Equals(item.GetType().GetProperty(ValueMember).GetValue(item, null), value))
-                    return item.GetType().GetProperty(DisplayMember).GetValue(item, null);
+            return GetDisplayMember(row.GetFieldValue(FieldName));
+        }
+        internal object GetDisplayMember(object value) {
+            if(ItemsSource != null) {
+                foreach(object item in ItemsSource) {
+                    if(Equals(PickerBaseEdit.GetMember(item, ValueMember), value))
+                        return PickerBaseEdit.GetMember(item, DisplayMember);
+                }
             }
             return null;
         }

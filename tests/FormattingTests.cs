@@ -13,10 +13,11 @@ namespace DevExpress.Mobile.DataGrid.Tests {
             public decimal Price { get; set; }
             public int Cost { get; set; }
         }
+        static GridControl grid;
         // Shows Tea (150, 20), Jam (70, 90), Oil (20, 10) and gives the shown cells by "Name.Field".
         static Dictionary<string, CellView> Show(params FormatConditionBase[] conditions) {
             Forms.Init();
-            var grid = new GridControl();
+            grid = new GridControl();
             grid.Columns.Add(new TextColumn() { FieldName = "Name" });
             grid.Columns.Add(new NumberColumn() { FieldName = "Price" });
             grid.Columns.Add(new NumberColumn() { FieldName = "Cost" });
@@ -25,6 +26,9 @@ namespace DevExpress.Mobile.DataGrid.Tests {
             grid.ItemsSource = new List<Item>() {
                 new Item() { Name = "Tea", Price = 150, Cost = 20 }, new Item() { Name = "Jam", Price = 70, Cost = 90 }, new Item() { Name = "Oil", Price = 20, Cost = 10 } };
             Platform.Show(new ContentPage() { Content = grid });
+            return Cells();
+        }
+        static Dictionary<string, CellView> Cells() {
             return Descendants(grid).OfType<CellView>().Where(c => c.Parent is RowContainer)
                 .ToDictionary(c => grid.GetRow(c.CellData.Index.RowHandle).GetFieldValue("Name") + "." + c.CellData.Index.FieldName);
         }
@@ -55,6 +59,9 @@ namespace DevExpress.Mobile.DataGrid.Tests {
                 Assert.NotEqual(Color.Blue, Label(cells["Tea." + field]).TextColor);
             }
             Assert.NotEqual(Color.Green, cells["Jam.Price"].BackgroundColor);
+            // Sorted by name, Jam's row views show Oil: the bold font stays with Jam.
+            grid.Columns["Name"].SortOrder = DevExpress.Data.ColumnSortOrder.Ascending;
+            Assert.Equal(new[] { "Jam.Cost", "Jam.Name", "Jam.Price" }, Cells().Where(p => Label(p.Value).FontAttributes == FontAttributes.Bold).Select(p => p.Key).OrderBy(k => k));
         }
         [Fact]
         public void AboveAverageBetweenAndQuotedString() {

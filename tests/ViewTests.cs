@@ -91,6 +91,8 @@ public class ViewTests {
     public void GroupRowsShowCaptionValueAndSummary() {
         GridControl grid = Show(Items());
         grid.GroupSummaries.Add(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Sum });
+        // A custom summary that nobody calculates is null, and left out with its separator.
+        grid.GroupSummaries.Add(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Custom });
         grid.Columns["Date"].IsGrouped = true;
         mainThread.RunUntil(() => !Rows(grid).Any(row => row.Contains("(null)")));
         Assert.Equal(new[] { "Date: 2020-01-02|Sum=1.50", "pen|1.50|2020-01-02|✓|Two", "Date: 2021-03-04|Sum=1,241.00", "cup|1,234.00|2021-03-04|✗|One", "box|7.00|2021-03-04|✗|One" }, Rows(grid));
@@ -118,6 +120,13 @@ public class ViewTests {
             filters[i](false);
             Assert.Equal(3, Rows(grid).Length);
         }
+        // Without immediate update the typed text filters when the input is completed.
+        grid.Columns["Name"].ImmediateUpdateAutoFilter = false;
+        var name = (Entry)editors[0].Editor;
+        name.Text = "pe";
+        Assert.Equal(3, Rows(grid).Length);
+        ((IEntryController)name).SendCompleted();
+        Assert.Equal("pen", string.Join(",", Rows(grid).Select(row => row.Split('|')[0])));
     }
     [Fact]
     public void SummaryRowShowsTotalsUnderTheirColumns() {

@@ -211,13 +211,8 @@ namespace DevExpress.Mobile.DataGrid.Internal {
     public class LookupLabelBaseEdit : LabelBaseEdit {
         protected override string GetDisplayText(object value) {
             var column = Column as PickerColumn;
-            if(column != null && column.ItemsSource != null) {
-                foreach(object item in column.ItemsSource) {
-                    if(Equals(PickerBaseEdit.GetMember(item, column.ValueMember), value))
-                        return Convert.ToString(PickerBaseEdit.GetMember(item, column.DisplayMember));
-                }
-            }
-            return base.GetDisplayText(value);
+            object text = column != null ? column.GetDisplayMember(value) : null;
+            return base.GetDisplayText(text ?? value);
         }
     }
     /// <summary>

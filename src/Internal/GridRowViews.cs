@@ -96,6 +96,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             cell.BackgroundColor = ThemeManager.Theme.CellCustomizer.BackgroundColor;
             cell.Editor.FontColor = ThemeManager.Theme.CellCustomizer.Font.Color;
             cell.CellData = new CellData(new CellIndex(rowHandle, column.FieldName), value);
+            Label label = cell.Editor.Editor as Label;
+            if(label != null && Grid.formattingEngine.SupportsFontConditionalFormatting(cell))
+                label.FontAttributes = ThemeManager.Theme.CellCustomizer.Font.Attributes;
             Grid.formattingEngine.ApplyConditionalFormatting(cell);
         }
     }

@@ -59,14 +59,12 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                 }
                 catch { }
                 if(summaryValue != null) {
+                    // Shown summaries are separated by ";"; a null one is left out with its separator.
+                    if(resultSummaryString.Length > 0)
+                        resultSummaryString += ";";
                     resultSummaryString += DisplayTextHelper.Instance.GetGroupSummaryString(
                         GetDisplayFormatByFieldName(summaryInfo.FieldName),
                         summaryInfo, summaryValue, GetCaptionByFieldName(summaryInfo.FieldName));
-                    // The separator depends on the index, not on the last summary that was
-                    // actually shown. With three summaries where the last is null, the text ends
-                    // in a trailing ";".
-                    if(i != GroupInfo.Summaries.Count - 1)
-                        resultSummaryString += ";";
                 }
             }
             SummaryText = resultSummaryString;
