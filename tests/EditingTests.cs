@@ -7,6 +7,7 @@ using DevExpress.Mobile.DataGrid.Internal;
 using StandInPlatform;
 using Xamarin.Forms;
 using Xunit;
+using static ElementTree;
 
 public class EditingTests {
     public class Item {
@@ -41,14 +42,6 @@ public class EditingTests {
             new Item { Id = 1, Name = "a", Price = 1, Date = new DateTime(2020, 1, 1), Kind = 1 },
             new Item { Id = 2, Name = "b", Price = 2, Date = new DateTime(2020, 1, 2), Kind = 1 }
         };
-    }
-    static IEnumerable<T> Find<T>(Element element) {
-        foreach(Element child in ((IElementController)element).LogicalChildren) {
-            if(child is T)
-                yield return (T)(object)child;
-            foreach(T item in Find<T>(child))
-                yield return item;
-        }
     }
     static List<IBaseEdit> Editors(GridControl grid) {
         return Find<EditRowContainer>(grid).SelectMany(Find<EditCellView>).Select(c => c.Editor).ToList();

@@ -29,16 +29,11 @@ namespace DevExpress.Mobile.DataGrid.Tests {
             return Cells();
         }
         static Dictionary<string, CellView> Cells() {
-            return Descendants(grid).OfType<CellView>().Where(c => c.Parent is RowContainer)
+            return ElementTree.Find<CellView>(grid).Where(c => c.Parent is RowContainer)
                 .ToDictionary(c => grid.GetRow(c.CellData.Index.RowHandle).GetFieldValue("Name") + "." + c.CellData.Index.FieldName);
         }
-        static IEnumerable<Element> Descendants(Element element) {
-            foreach(Element child in ((IElementController)element).LogicalChildren)
-                foreach(Element item in new[] { child }.Concat(Descendants(child)))
-                    yield return item;
-        }
         static Label Label(CellView cell) {
-            return Descendants(cell).OfType<Label>().First();
+            return ElementTree.Find<Label>(cell).First();
         }
         [Fact]
         public void PriceCellsOver100TurnRed() {

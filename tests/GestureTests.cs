@@ -7,6 +7,7 @@ using DevExpress.Mobile.DataGrid.Internal;
 using StandInPlatform;
 using Xamarin.Forms;
 using Xunit;
+using static ElementTree;
 
 public class GestureTests {
     public class Item {
@@ -20,14 +21,6 @@ public class GestureTests {
         grid.Columns.Add(new NumberColumn { FieldName = "Group" });
         Platform.Show(new ContentPage { Content = grid });
         return grid;
-    }
-    static IEnumerable<T> Find<T>(Element element) {
-        foreach(Element child in ((IElementController)element).LogicalChildren) {
-            if(child is T)
-                yield return (T)(object)child;
-            foreach(T item in Find<T>(child))
-                yield return item;
-        }
     }
     static RowContainer Row(GridControl grid, int rowHandle) {
         return Find<RowContainer>(grid).Single(row => row.RowHandle == rowHandle);

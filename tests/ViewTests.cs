@@ -10,6 +10,7 @@ using DevExpress.Mobile.DataGrid.Internal;
 using StandInPlatform;
 using Xamarin.Forms;
 using Xunit;
+using static ElementTree;
 
 public class ViewTests {
     public class Item {
@@ -49,14 +50,6 @@ public class ViewTests {
             new Item { Name = "cup", Price = 1234m, Date = new DateTime(2021, 3, 4), Kind = 1 },
             new Item { Name = "box", Price = 7m, Date = new DateTime(2021, 3, 4), Kind = 1 }
         };
-    }
-    static IEnumerable<T> Find<T>(Element element) {
-        foreach(Element child in ((IElementController)element).LogicalChildren) {
-            if(child is T)
-                yield return (T)(object)child;
-            foreach(T item in Find<T>(child))
-                yield return item;
-        }
     }
     static string Texts(Element element) {
         return string.Join("|", Find<Label>(element).Select(label => label.Text));

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+// Reads the views under an element, as the tests read what a grid shows.
+static class ElementTree {
+    public static IEnumerable<T> Find<T>(Element element) {
+        foreach(Element child in ((IElementController)element).LogicalChildren) {
+            if(child is T)
+                yield return (T)(object)child;
+            foreach(T item in Find<T>(child))
+                yield return item;
+        }
+    }
+}
