@@ -10,14 +10,6 @@ using Xunit;
 using static ElementTree;
 
 public class EditingTests {
-    public class Item {
-        public int Id { get; set; }
-        public string Name { get; set; }
-        public decimal Price { get; set; }
-        public DateTime Date { get; set; }
-        public bool Active { get; set; }
-        public int Kind { get; set; }
-    }
     public class Kind {
         public int Code { get; set; }
         public string Title { get; set; }

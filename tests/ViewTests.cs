@@ -13,13 +13,6 @@ using Xunit;
 using static ElementTree;
 
 public class ViewTests {
-    public class Item {
-        public string Name { get; set; }
-        public decimal Price { get; set; }
-        public DateTime Date { get; set; }
-        public bool Active { get; set; }
-        public int Kind { get; set; }
-    }
     static readonly object[] kinds = { new { Code = 1, Title = "One" }, new { Code = 2, Title = "Two" } };
     // The app's main thread: summaries computed off it come back to it, and run while a test waits.
     class MainThread : SynchronizationContext {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 
@@ -11,4 +12,13 @@ static class ElementTree {
                 yield return item;
         }
     }
+}
+// A row of the grids that the view and editing tests show: one field per column kind.
+public class Item {
+    public int Id { get; set; }
+    public string Name { get; set; }
+    public decimal Price { get; set; }
+    public DateTime Date { get; set; }
+    public bool Active { get; set; }
+    public int Kind { get; set; }
 }
