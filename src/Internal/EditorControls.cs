@@ -78,7 +78,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
         public ICommand DateChangedCommand { get; set; }
         public void ApplyFontAttributes(ThemeFontAttributes font) {
-            TextBaseEdit.ApplyFont(picker, font);
+            font.ApplyTo(picker);
         }
     }
     public class LabelControl : Label {

@@ -39,17 +39,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             editor.HorizontalOptions = LayoutOptions.FillAndExpand;
             editor.VerticalOptions = LayoutOptions.CenterAndExpand;
         }
-        /// <summary>
-        /// Label, Entry, Picker and DatePicker share the font and text colour properties.
-        /// </summary>
-        internal static void ApplyFont(View view, ThemeFontAttributes font) {
-            view.SetValue(Label.FontSizeProperty, font.Size);
-            view.SetValue(Label.FontAttributesProperty, font.Attributes);
-            view.SetValue(Label.TextColorProperty, font.Color);
-        }
         internal static View InitEditor(IBaseEdit edit, View editor, Action focusChanged) {
             var customizer = ThemeManager.Theme.EditorCustomizer;
-            ApplyFont(editor, edit.UseFormEditorsFont ? customizer.FormEditorsFont : customizer.Font);
+            (edit.UseFormEditorsFont ? customizer.FormEditorsFont : customizer.Font).ApplyTo(editor);
             editor.BackgroundColor = customizer.EditorBackgroundColor;
             editor.Focused += (s, e) => focusChanged();
             editor.Unfocused += (s, e) => focusChanged();

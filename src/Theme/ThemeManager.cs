@@ -18,9 +18,15 @@ namespace DevExpress.Mobile.DataGrid.Theme {
         public Color Color { get; set; }
         public Font FontObject { get { return Font.SystemFontOfSize(Size, Attributes); } }
         public void ApplyToLabel(Label label) {
-            label.FontSize = Size;
-            label.FontAttributes = Attributes;
-            label.TextColor = Color;
+            ApplyTo(label);
+        }
+        /// <summary>
+        /// Label, Entry, Picker and DatePicker share the font and text colour properties.
+        /// </summary>
+        internal void ApplyTo(View view) {
+            view.SetValue(Label.FontSizeProperty, Size);
+            view.SetValue(Label.FontAttributesProperty, Attributes);
+            view.SetValue(Label.TextColorProperty, Color);
         }
     }
     public class CellCustomizer {
