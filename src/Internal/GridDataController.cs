@@ -67,7 +67,6 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         readonly ObservableCollection<GridColumnSummary> totalSummaries = new ObservableCollection<GridColumnSummary>();
         readonly ObservableCollection<GridColumnSummary> groupSummaries = new ObservableCollection<GridColumnSummary>();
         readonly ValueComparer valueComparer = new ValueComparer();
-        readonly Dictionary<string, object> summaryCache = new Dictionary<string, object>();
         UnboundColumnsDataSource dataSource;
         GridColumnCollection columns;
         SortDescriptor<IRowData> comparer;
@@ -167,11 +166,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             RaiseChanged();
         }
         public object GetTotalSummaryValue(string fieldName, ConditionalFormatSummaryType summaryType) {
-            object value;
-            string key = fieldName + "|" + summaryType;
-            if(!summaryCache.TryGetValue(key, out value))
-                summaryCache[key] = value = CalculateSummary(fieldName, (SummaryType)Enum.Parse(typeof(SummaryType), summaryType.ToString()), rows, null);
-            return value;
+            return CalculateSummary(fieldName, (SummaryType)Enum.Parse(typeof(SummaryType), summaryType.ToString()), rows, null);
         }
         public IEditableRowData CreateNewRow() { return DataSource.CreateNewRow(); }
         public int AddNewRow(IEditableRowData rowData) {
@@ -220,7 +215,6 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             groups = GroupBy == null ? null : CreateGroups(order.Select(i => keys[0][i]).ToArray());
             foreach(GridColumnSummary summary in totalSummaries)
                 Bind(summary, rows, null);
-            summaryCache.Clear();
             RaiseChanged();
         }
         /// <summary>
