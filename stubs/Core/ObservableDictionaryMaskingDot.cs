@@ -21,13 +21,8 @@ namespace DevExpress.Mobile.Core {
                 RaisePropertyChanged("Item");
             }
         }
-        public IEnumerable<string> Keys { get { return items.Keys; } }
         public bool ContainsKey(string key) {
             return key != null && items.ContainsKey(key);
-        }
-        public void Clear() {
-            items.Clear();
-            RaisePropertyChanged("Item");
         }
         public static string MaskDotInKey(string key) {
             return key == null ? null : key.Replace(".", DotToken);
