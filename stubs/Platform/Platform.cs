@@ -40,18 +40,6 @@ namespace StandInPlatform {
             page.Layout(new Rectangle(0, 0, width, height));
         }
 
-        // Lays out the page and every layout in it again at their current sizes.
-        public static void Layout(Page page) {
-            Start();
-            ForceLayout(page);
-        }
-        static void ForceLayout(Element element) {
-            if(element is Page page) page.ForceLayout();
-            if(element is Xamarin.Forms.Layout layout) layout.ForceLayout();
-            foreach(Element child in ((IElementController)element).LogicalChildren)
-                ForceLayout(child);
-        }
-
         // A finger scrolls the view (within its content); Scrolled is raised.
         public static void Scroll(ScrollView view, double y) {
             ScrollTo(view, view.ScrollX, y);
