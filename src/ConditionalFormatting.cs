@@ -58,6 +58,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
         public void Reset() {
             summaries.Clear();
+            provider.RowHandle = -1;
         }
         public bool Calculate(FormatConditionBase condition, CellView cell) {
             provider.RowHandle = cell.CellData.Index.RowHandle;

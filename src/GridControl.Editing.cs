@@ -7,6 +7,7 @@ namespace DevExpress.Mobile.DataGrid {
     public partial class GridControl {
         readonly EditRowLayout editRowLayout = new EditRowLayout();
         EditValuesContainer editValues;
+        readonly Dictionary<string, object> openedValues = new Dictionary<string, object>();
 
         /// <summary>
         /// Raised before a row's editor opens; Allow = false keeps it closed.
@@ -35,8 +36,8 @@ namespace DevExpress.Mobile.DataGrid {
             OpenEditRow(dataController.CreateNewRow(), int.MinValue, null, 0);
         }
         /// <summary>
-        /// Closes the edit row; with commit its changed values are written to the row (a new row
-        /// is then added), else they are dropped.
+        /// Closes the edit row; with commit the values changed since it opened are written to the
+        /// row (a new row is then added), else they are dropped.
         /// </summary>
         public void CloseEditor(bool commit) {
             EditValuesContainer values = editValues;
@@ -49,7 +50,7 @@ namespace DevExpress.Mobile.DataGrid {
             var row = (IEditableRowData)values.RowData;
             foreach(KeyValuePair<string, object> pair in values.Values) {
                 string fieldName = EditValuesContainer.GetFieldNameByKeyValue(pair.Key);
-                if(!Equals(row.GetFieldValue(fieldName), pair.Value))
+                if(!Equals(openedValues[pair.Key], pair.Value))
                     row.SetFieldValue(fieldName, pair.Value);
             }
             if(values.IsNewRow)
@@ -67,9 +68,11 @@ namespace DevExpress.Mobile.DataGrid {
         void OpenEditRow(IRowData row, int rowHandle, string fieldName, double y) {
             editValues = new EditValuesContainer() { RowData = row, IsNewRow = rowHandle == int.MinValue };
             int cellIndex = 0;
+            openedValues.Clear();
             for(int i = 0; i < visibleColumns.Count; i++) {
                 string field = visibleColumns[i].FieldName;
-                editValues.Values[ObservableDictionaryMaskingDot<object>.MaskDotInKey(field)] = row.GetFieldValue(field);
+                string key = ObservableDictionaryMaskingDot<object>.MaskDotInKey(field);
+                editValues.Values[key] = openedValues[key] = row.GetFieldValue(field);
                 if(field == fieldName)
                     cellIndex = i;
             }

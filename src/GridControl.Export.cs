@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -25,12 +26,12 @@ namespace DevExpress.Mobile.DataGrid {
             }
             List<GridColumn> exportColumns = visibleColumns.ToList();
             CsvExporter<DataRowImplementer> exporter = new CsvExporter<DataRowImplementer>(writer, exportColumns.Select(c => c.ActualCaption).ToList(),
-                (row, i) => DisplayTextHelper.Instance.GetDisplayText(exportColumns[i].DisplayFormat, dataController.GetRow(((IRowBase)row).DataSourceRowIndex, null).GetFieldValue(exportColumns[i].FieldName)),
+                (row, i) => Convert.ToString(exportColumns[i].GetFormattedFieldValue(dataController.GetRow(((IRowBase)row).DataSourceRowIndex, null))),
                 row => row.RowHandle);
             exporter.Export(rows, CreateSummaryItems(GroupSummaries), CreateSummaryItems(TotalSummaries));
         }
         IList<ISummaryItemEx> CreateSummaryItems(IEnumerable<GridColumnSummary> summaries) {
-            return summaries.Select(s => (ISummaryItemEx)new SummaryItemExportImplementer(s, columns[s.FieldName].ActualCaption, this)).ToList();
+            return summaries.Where(s => columns[s.FieldName] != null).Select(s => (ISummaryItemEx)new SummaryItemExportImplementer(s, columns[s.FieldName].ActualCaption, this)).ToList();
         }
     }
 }

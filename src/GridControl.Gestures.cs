@@ -138,13 +138,18 @@ namespace DevExpress.Mobile.DataGrid {
         }
         /// <summary>
         /// The other columns share what is left of the grid's width in their present proportions, so
-        /// the columns fill the grid with the resized one at its new width.
+        /// the columns fill the grid with the resized one at its new width, which leaves the others
+        /// at least their minimum width.
         /// </summary>
         internal void RearrangeColumns(ScaleGestureData data, GridColumn column) {
-            double others = 0;
+            double others = 0, othersMinWidth = 0;
             foreach(GridColumn item in visibleColumns) {
-                if(item != column) others += item.Width;
+                if(item != column) {
+                    others += item.Width;
+                    othersMinWidth += ((ILayoutCalculatorItem)item).MinWidth;
+                }
             }
+            column.Width = Math.Max(((ILayoutCalculatorItem)column).MinWidth, Math.Min(column.Width, Width - othersMinWidth));
             foreach(GridColumn item in visibleColumns) {
                 if(item != column) item.Width = item.Width * (Width - column.Width) / others;
             }

@@ -82,7 +82,7 @@ public class DataTests {
     }
 
     [Fact]
-    public async Task TotalSummariesFollowData() {
+    public void TotalSummariesFollowData() {
         var items = new ObservableCollection<Item> { It("a", 2, 1), It("b", 4, 1) };
         var grid = Grid(items, new NumberColumn { FieldName = "Qty" });
         grid.CustomSummary += (s, e) => {
@@ -91,19 +91,19 @@ public class DataTests {
         };
         foreach(SummaryItemType type in new[] { SummaryItemType.Sum, SummaryItemType.Min, SummaryItemType.Max, SummaryItemType.Count, SummaryItemType.Average, SummaryItemType.Custom })
             grid.TotalSummaries.Add(new GridColumnSummary { FieldName = "Qty", Type = type });
-        var values = await Task.WhenAll(grid.TotalSummaries.Select(s => s.GetSummaryValueAsync()));
+        var values = Task.WhenAll(grid.TotalSummaries.Select(s => s.GetSummaryValueAsync())).Result;
         Assert.Equal("6,2,4,2,3,a2b4", string.Join(",", values));
         int changes = 0;
         grid.TotalSummaries[0].PropertyChanged += (s, e) => changes += e.PropertyName == "SummaryValue" ? 1 : 0;
         items.Add(It("c", 9, 1));
         Assert.True(changes > 0);
-        values = await Task.WhenAll(grid.TotalSummaries.Select(s => s.GetSummaryValueAsync()));
+        values = Task.WhenAll(grid.TotalSummaries.Select(s => s.GetSummaryValueAsync())).Result;
         Assert.Equal("15,2,9,3,5,a2b4c9", string.Join(",", values));
         Assert.Equal("Sum=15.00", DisplayTextHelper.Instance.GetTotalSummaryString("{0:N2}", grid.TotalSummaries[0], values[0]));
     }
 
     [Fact]
-    public async Task GroupedColumnGivesGroups() {
+    public void GroupedColumnGivesGroups() {
         var name = new TextColumn { FieldName = "Name" };
         var grid = Grid(new List<Item> { It("b", 1, 1), It("a", 2, 1), It("b", 3, 1) }, name, new NumberColumn { FieldName = "Qty" });
         grid.GroupSummaries.Add(new GridColumnSummary { FieldName = "Qty", Type = SummaryItemType.Sum });
@@ -112,7 +112,7 @@ public class DataTests {
         var info = grid.DataController.GetGroupInfo(-2);
         Assert.Equal("b", info.Value);
         Assert.Equal(1, info.FirstRowIndex);
-        Assert.Equal(4m, await info.Summaries[0].GetSummaryValueAsync());
+        Assert.Equal(4m, info.Summaries[0].GetSummaryValueAsync().Result);
         Assert.Equal(5, grid.DataController.VisibleRowCount);
         grid.CollapseGroup(-1);
         Assert.Equal(4, grid.DataController.VisibleRowCount);

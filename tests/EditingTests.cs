@@ -15,6 +15,27 @@ public class EditingTests {
         public string Title { get; set; }
     }
     static readonly Kind[] kinds = { new Kind { Code = 1, Title = "One" }, new Kind { Code = 2, Title = "Two" } };
+    public class Stock {
+        public string Name { get; set; }
+        public int Qty { get; set; }
+        public decimal Price { get; set; }
+        public string Note { get; set; }
+    }
+    static readonly List<Stock> stock = new List<Stock>();
+    // Shows one item, Mop: Qty 2, Price 3, Note "oak"; an unbound Total is Qty × Price, and sets Qty.
+    static GridControl ShowStock(params GridColumn[] columns) {
+        Forms.Init();
+        stock.Clear();
+        stock.Add(new Stock { Name = "Mop", Qty = 2, Price = 3, Note = "oak" });
+        var grid = new GridControl();
+        grid.CreateUnboundFieldFunction += (s, e) => e.Function = row => row.GetFieldValueGeneric<int>("Qty") * row.GetFieldValueGeneric<decimal>("Price");
+        grid.CreateUnboundFieldSetter += (s, e) => e.Setter = (row, value) => ((Stock)row.DataObject).Qty = (int)((decimal)value / ((Stock)row.DataObject).Price);
+        foreach(GridColumn column in columns)
+            grid.Columns.Add(column);
+        grid.ItemsSource = stock;
+        Platform.Show(new ContentPage { Content = grid });
+        return grid;
+    }
 
     static GridControl Show(List<Item> items) {
         Forms.Init();
@@ -58,8 +79,7 @@ public class EditingTests {
         ((TextBaseEdit)editors[0]).Editor.Text = "bb";
         ((NumberBaseEdit)editors[1]).Editor.Text = "12.5";
         ((DateBaseEdit)editors[2]).Editor.Date = new DateTime(2024, 5, 6);
-        TapGestureRecognizer tap = (TapGestureRecognizer)((CheckBaseEdit)editors[3]).CheckEdit.GestureRecognizers[0];
-        tap.SendTapped(((CheckBaseEdit)editors[3]).CheckEdit);
+        Assert.True(Platform.Tap(((CheckBaseEdit)editors[3]).CheckEdit, new Point(5, 5)));
         ((Picker)editors[4].Editor).SelectedIndex = 1;
         grid.CloseEditor(true);
         Item item = items[1];
@@ -109,5 +129,38 @@ public class EditingTests {
         grid.CloseEditor(false);
         Assert.Equal("b", items[1].Name);
         Assert.Empty(Editors(grid));
+    }
+    [Fact]
+    public void UnboundNumberGetsANumberAndOnlyEditedFieldsAreWritten() {
+        GridControl grid = ShowStock(new TextColumn { FieldName = "Name" }, new NumberColumn { FieldName = "Total", IsUnbound = true, DisplayFormat = "{0:N2}" }, new NumberColumn { FieldName = "Qty" });
+        grid.ShowEditor(0, "Total");
+        ((NumberBaseEdit)Editors(grid)[1]).Editor.Text = "15";
+        grid.CloseEditor(true);
+        Assert.Equal(new[] { "Mop", "15.00", "5" }, RowTexts(grid, 0));
+    }
+    [Fact]
+    public void UnparsableNumberIsNotWrittenAndTheOtherValuesAre() {
+        GridControl grid = ShowStock(new TextColumn { FieldName = "Name" }, new NumberColumn { FieldName = "Price" });
+        grid.ShowEditor(0, "Price");
+        ((TextBaseEdit)Editors(grid)[0]).Editor.Text = "Pail";
+        ((NumberBaseEdit)Editors(grid)[1]).Editor.Text = "1.2.3";
+        grid.CloseEditor(true);
+        Assert.Equal(new[] { "Pail", "3" }, RowTexts(grid, 0));
+    }
+    [Fact]
+    public void EditTemplateBindsTwoWayToTheEditedValue() {
+        var note = new TemplateColumn {
+            FieldName = "Note",
+            DisplayTemplate = new DataTemplate(() => { var label = new Label(); label.SetBinding(Label.TextProperty, "."); return label; }),
+            EditTemplate = new DataTemplate(() => { var entry = new Entry(); entry.SetBinding(Entry.TextProperty, "Values[Note]", BindingMode.TwoWay); return entry; })
+        };
+        GridControl grid = ShowStock(note);
+        grid.ShowEditor(0, "Note");
+        Entry editor = Find<Entry>(Find<EditRowContainer>(grid).Single()).Single();
+        Assert.Equal("oak", editor.Text);
+        editor.Text = "walnut";
+        grid.CloseEditor(true);
+        Assert.Equal("walnut", stock[0].Note);
+        Assert.Equal(new[] { "walnut" }, RowTexts(grid, 0));
     }
 }

@@ -29,5 +29,17 @@ namespace DevExpress.Mobile.DataGrid.Tests {
             Assert.Equal(new[] { "Name,Category,Price", "Category: A", "Cup,A,10", "Mug,A,20", ",,Sum=30", "Category: B", "Pen,B,5", ",,Sum=5", ",,Sum=35" },
                 writer.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
         }
+        [Fact]
+        public void ExportWritesShownTextsAndLeavesOutSummariesWithoutColumn() {
+            DevExpress.Mobile.Forms.Init();
+            var grid = new GridControl();
+            grid.Columns.Add(new TextColumn() { FieldName = "Name" });
+            grid.Columns.Add(new PickerColumn() { FieldName = "Price", ItemsSource = new[] { new { Id = 5, Text = "Five" } }, DisplayMember = "Text", ValueMember = "Id" });
+            grid.TotalSummaries.Add(new GridColumnSummary() { FieldName = "Category", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Count });
+            grid.ItemsSource = new List<Item>() { new Item() { Name = "Pen", Category = "B", Price = 5 } };
+            var writer = new StringWriter();
+            grid.ExportToCsv(writer);
+            Assert.Equal(new[] { "Name,Price", "Pen,Five" }, writer.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+        }
     }
 }

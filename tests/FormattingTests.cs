@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using DevExpress.Mobile.Core.ConditionalFormatting.Native;
 using DevExpress.Mobile.DataGrid.Internal;
@@ -57,6 +58,18 @@ namespace DevExpress.Mobile.DataGrid.Tests {
             // Sorted by name, Jam's row views show Oil: the bold font stays with Jam.
             grid.Columns["Name"].SortOrder = DevExpress.Data.ColumnSortOrder.Ascending;
             Assert.Equal(new[] { "Jam.Cost", "Jam.Name", "Jam.Price" }, Cells().Where(p => Label(p.Value).FontAttributes == FontAttributes.Bold).Select(p => p.Key).OrderBy(k => k));
+            // Without the condition every cell has the plain font again.
+            grid.FormatConditions.RemoveAt(2);
+            Assert.All(Cells().Values, c => Assert.Equal(FontAttributes.None, Label(c).FontAttributes));
+        }
+        [Fact]
+        public void ReplacedItemIsFormattedByItsOwnValues() {
+            Show(new FormatCondition() { FieldName = "Price", Operator = ConditionOperator.Greater, Value1 = 100, BackgroundColor = Color.Red });
+            var items = new ObservableCollection<Item>() { new Item() { Name = "Solo", Price = 500 } };
+            grid.ItemsSource = items;
+            Assert.Equal(Color.Red, Cells()["Solo.Price"].BackgroundColor);
+            items[0] = new Item() { Name = "Other", Price = 50 };
+            Assert.NotEqual(Color.Red, Cells()["Other.Price"].BackgroundColor);
         }
         [Fact]
         public void AboveAverageBetweenAndQuotedString() {

@@ -63,6 +63,10 @@ public class GestureTests {
         Platform.Pinch(header, new Point(5, 5), 100, 130);
         Assert.Equal(width + 30, grid.Columns["Name"].ActualWidth, 3);
         Assert.Equal(grid.Width, grid.Columns.Sum(column => column.ActualWidth), 3);
+        // A pinch wider than the grid leaves the other column its minimum width.
+        Platform.Pinch(header, new Point(5, 5), 100, 1000);
+        Assert.Equal(20, grid.Columns["Group"].ActualWidth, 3);
+        Assert.Equal(grid.Width, grid.Columns.Sum(column => column.ActualWidth), 3);
     }
     [Fact]
     public void DragShowsSwipeButtonsAndTapOnOneReachesApp() {

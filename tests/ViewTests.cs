@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -14,19 +13,7 @@ using static ElementTree;
 
 public class ViewTests {
     static readonly object[] kinds = { new { Code = 1, Title = "One" }, new { Code = 2, Title = "Two" } };
-    // The app's main thread: summaries computed off it come back to it, and run while a test waits.
-    class MainThread : SynchronizationContext {
-        readonly BlockingCollection<Action> posted = new BlockingCollection<Action>();
-        public override void Post(SendOrPostCallback callback, object state) { posted.Add(() => callback(state)); }
-        public void RunUntil(Func<bool> done) {
-            Action action;
-            while(!done() && posted.TryTake(out action, 3000))
-                action();
-        }
-    }
-    static readonly MainThread mainThread = new MainThread();
     static GridControl Show(params Item[] items) {
-        SynchronizationContext.SetSynchronizationContext(mainThread);
         Forms.Init();
         var grid = new GridControl { ItemsSource = items.ToList() };
         grid.Columns.Add(new TextColumn { FieldName = "Name" });
@@ -63,6 +50,15 @@ public class ViewTests {
         Assert.Equal(new[] { false, true, false }, Find<RowContainer>(grid).OrderBy(row => row.Y).Select(row => row.Children.All(cell => cell.BackgroundColor == selected)));
     }
     [Fact]
+    public void TapOnADisplayedSwitchReachesTheRow() {
+        GridControl grid = Show(Items());
+        var taps = new List<string>();
+        grid.RowTap += (s, e) => taps.Add(e.RowHandle + " " + e.FieldName);
+        View cell = Find<CellView>(Find<RowContainer>(grid).Single(row => row.RowHandle == 1)).ElementAt(3);
+        Platform.Tap(Find<RowsLayout>(grid).Single(), new Point(cell.X + cell.Width / 2, ((View)cell.Parent).Y + cell.Height / 2));
+        Assert.Equal(new[] { "1 Active" }, taps);
+    }
+    [Fact]
     public void RowsInViewFollowTheScrollAndComeBackWhenFewer() {
         GridControl grid = Show(Enumerable.Range(0, 100).Select(i => new Item { Name = "n" + i }).ToArray());
         ScrollView scroll = Find<ScrollView>(grid).Single();
@@ -80,7 +76,7 @@ public class ViewTests {
         // A custom summary that nobody calculates is null, and left out with its separator.
         grid.GroupSummaries.Add(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Custom });
         grid.Columns["Date"].IsGrouped = true;
-        mainThread.RunUntil(() => !Rows(grid).Any(row => row.Contains("(null)")));
+        Platform.RunUntil(() => !Rows(grid).Any(row => row.Contains("(null)")));
         Assert.Equal(new[] { "Date: 2020-01-02|Sum=1.50", "pen|1.50|2020-01-02|✓|Two", "Date: 2021-03-04|Sum=1,241.00", "cup|1,234.00|2021-03-04|✗|One", "box|7.00|2021-03-04|✗|One" }, Rows(grid));
     }
     [Fact]
@@ -92,11 +88,13 @@ public class ViewTests {
         Assert.True(panel.IsVisible);
         List<IBaseEdit> editors = Find<EditCellView>(grid).Select(cell => cell.Editor).ToList();
         var picker = (Picker)editors[4].Editor;
+        var check = (CheckEdit)editors[3].Editor;
+        Assert.Equal("–", Texts(check));
         var filters = new Action<bool>[] {
             on => ((Entry)editors[0].Editor).Text = on ? "cu" : "",
             on => ((Entry)editors[1].Editor).Text = on ? "7" : "",
             on => ((DateEditorWrapper)editors[2].Editor).Date = on ? new DateTime(2021, 3, 4) : (DateTime?)null,
-            on => ((CheckEdit)editors[3].Editor).IsChecked = on ? (bool?)true : null,
+            on => check.IsChecked = on ? (bool?)true : null,
             on => picker.SelectedIndex = on ? picker.Items.IndexOf("One") : 0
         };
         var names = new[] { "cup", "box", "cup,box", "pen", "cup,box" };
@@ -106,6 +104,11 @@ public class ViewTests {
             filters[i](false);
             Assert.Equal(3, Rows(grid).Length);
         }
+        // A finger's tap on the switch cell goes from "any" to "off".
+        View checkCell = (View)check.Parent;
+        Assert.True(Platform.Tap(panel, new Point(checkCell.X + 5, checkCell.Y + 5)));
+        Assert.Equal("cup,box", string.Join(",", Rows(grid).Select(row => row.Split('|')[0])));
+        check.IsChecked = null;
         // Without immediate update the typed text filters when the input is completed.
         grid.Columns["Name"].ImmediateUpdateAutoFilter = false;
         var name = (Entry)editors[0].Editor;
@@ -117,13 +120,28 @@ public class ViewTests {
     [Fact]
     public void SummaryRowShowsTotalsUnderTheirColumns() {
         GridControl grid = Show(Items());
+        // Summaries are computed off the app's thread; their texts are set on it.
+        var threads = new List<Thread>();
+        grid.DescendantAdded += (s, e) => e.Element.PropertyChanged += (o, a) => { if(a.PropertyName == "Text") lock(threads) threads.Add(Thread.CurrentThread); };
         grid.TotalSummaries.Add(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Sum });
         grid.TotalSummaries.Add(new GridColumnSummary { FieldName = "Name", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Count });
+        grid.TotalSummaries.Add(new GridColumnSummary { FieldName = "Date", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Max });
         List<HeaderView> headers = Find<HeaderView>(grid).ToList();
         Func<string[]> totals = () => Find<TotalSummaryView>(grid).Select(Texts).ToArray();
-        mainThread.RunUntil(() => totals().SequenceEqual(new[] { "Count=3", "Sum=1,242.50" }));
-        Assert.Equal(new[] { "Count=3", "Sum=1,242.50" }, totals());
-        Assert.Equal(new[] { headers[0].X, headers[1].X }, Find<TotalSummaryView>(grid).Select(view => view.X));
+        Assert.True(Platform.RunUntil(() => totals().SequenceEqual(new[] { "Count=3", "Sum=1,242.50", "Max=2021-03-04" })));
+        Assert.Equal(new[] { headers[0].X, headers[1].X, headers[2].X }, Find<TotalSummaryView>(grid).Select(view => view.X));
+        // Over no rows a summary with no values shows no value.
+        grid.Columns["Name"].AutoFilterValue = "none";
+        Assert.True(Platform.RunUntil(() => totals().SequenceEqual(new[] { "Count=0", "Sum=0.00", "Max=" })));
+        lock(threads) Assert.All(threads, thread => Assert.Equal(Thread.CurrentThread, thread));
+    }
+    [Fact]
+    public void ImageUrlShowsInItsCell() {
+        Forms.Init();
+        var grid = new GridControl { ItemsSource = new[] { new { Photo = "https://example.com/desk.jpg" } }.ToList() };
+        grid.Columns.Add(new ImageColumn { FieldName = "Photo" });
+        Platform.Show(new ContentPage { Content = grid });
+        Assert.Equal(new Uri("https://example.com/desk.jpg"), ((UriImageSource)Find<Image>(Find<RowsLayout>(grid).Single()).Single().Source).Uri);
     }
     [Fact]
     public void GridWarnsWhenPlatformWasNotInitialized() {

@@ -25,10 +25,14 @@ namespace DevExpress.Mobile.DataGrid.Internal {
     }
     /// <summary>
     /// A cell that shows its editor's view; CellData is the value it shows and where it comes from.
+    /// It lets touches through to its row, unless it is an EditCellView.
     /// </summary>
     public class CellView : BaseCellView {
         IBaseEdit editor;
         CellData cellData;
+        public CellView() {
+            InputTransparent = true;
+        }
         public IBaseEdit Editor {
             get { return editor; }
             set {

@@ -87,6 +87,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             editor.Column = column as SwitchColumn;
             // The third state stands for no filter on the column.
             editor.IsThreeState = true;
+            editor.CheckEdit.IsChecked = null;
             // A new handler is added each time this runs, including on a reused cell, and handlers
             // added earlier stay attached.
             editor.CheckEdit.CheckedChanged += (s, e) => OnEditorCheckedIndexChanged(editor, new ApplyAutoFilterCommand(column));

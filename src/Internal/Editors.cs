@@ -69,28 +69,35 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
     }
     /// <summary>
-    /// Number editor: numeric keyboard; the text becomes a value of the column's type where it is
-    /// known and the text parses, else the text itself.
+    /// Number editor: numeric keyboard; the text becomes a value of the column's type, or else of the
+    /// bound value's type (an unbound column), where one is known. Text that doesn't parse leaves the
+    /// bound value as it was; with no type known the value is the text itself.
     /// </summary>
     public class NumberBaseEdit : TextBaseEdit, IValueConverter {
+        object boundValue;
+        Type boundType;
         protected override TextEdit CreateEditor() {
             TextEdit result = base.CreateEditor();
             result.Keyboard = Keyboard.Numeric;
             return result;
         }
         protected override object GetValue(string text) {
-            Type type = Column != null && Column.PropertyAccessor != null ? Column.PropertyAccessor.PropertyType : null;
+            Type type = Column != null && Column.PropertyAccessor != null ? Column.PropertyAccessor.PropertyType : boundType;
             if(string.IsNullOrEmpty(text))
                 return null;
             try {
                 return type == null ? text : Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type);
             }
             catch {
-                return text;
+                return boundValue;
             }
         }
         object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            return Convert.ToString(value);
+            boundValue = value;
+            if(value != null)
+                boundType = value.GetType();
+            // Text that already stands for the value stays as typed ("1." for 1, or text that doesn't parse).
+            return Equals(GetValue(Editor.Text), value) ? Editor.Text : Convert.ToString(value);
         }
         object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
             return GetValue((string)value);
@@ -228,7 +235,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
     }
     /// <summary>
-    /// Content made from the column's template, with the cell's value as its binding context.
+    /// Content made from the column's template, with the cell's value as its binding context; in the
+    /// edit row an edit template's binding context is the EditValuesContainer, so that its views
+    /// can bind two-way to Values[FieldName].
     /// </summary>
     public class TemplateBaseEdit : IBaseEdit, IBindableEditValue {
         TemplateColumn column;
@@ -265,7 +274,10 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         bool IBaseEdit.IsFocused { get { return Editor.IsFocused; } set { if(value) Editor.Focus(); else Editor.Unfocus(); } }
         public event EventHandler IsFocusedChanged;
         void IBindableEditValue.CreateEditValueBinding(string bindingPath, object bindingContext) {
-            Editor.SetBinding(BindableObject.BindingContextProperty, new Binding(bindingPath, source: bindingContext));
+            if(Column.EditTemplate != null)
+                Editor.BindingContext = bindingContext;
+            else
+                Editor.SetBinding(BindableObject.BindingContextProperty, new Binding(bindingPath, source: bindingContext));
         }
     }
 }

@@ -97,7 +97,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             cell.Editor.FontColor = ThemeManager.Theme.CellCustomizer.Font.Color;
             cell.CellData = new CellData(new CellIndex(rowHandle, column.FieldName), value);
             Label label = cell.Editor.Editor as Label;
-            if(label != null && Grid.formattingEngine.SupportsFontConditionalFormatting(cell))
+            if(label != null)
                 label.FontAttributes = ThemeManager.Theme.CellCustomizer.Font.Attributes;
             Grid.formattingEngine.ApplyConditionalFormatting(cell);
         }

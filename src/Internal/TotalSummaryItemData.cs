@@ -60,6 +60,8 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                 return;
             }
             catch {
+                // A failed calculation leaves the previous text.
+                return;
             }
 
             // The item may have been unsubscribed while the await was pending.
@@ -68,9 +70,8 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             if(localVersion < version) return;
 
             ActionDispatcher.BackgroudDispatcher.Equeue(() => {
-                // A failed calculation leaves summaryResult null, so the previous text stays.
-                if(summaryResult != null)
-                    SummaryText = DisplayTextHelper.Instance.GetTotalSummaryString(DisplayFormat, Summary, summaryResult);
+                // A null result (no values) shows the summary's name with an empty value.
+                SummaryText = DisplayTextHelper.Instance.GetTotalSummaryString(DisplayFormat, Summary, summaryResult);
             });
         }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the grid's platform part (the gesture recognizer service that DevExpress.Mobile.Forms.Init()
-// registers) and for a finger: a gesture at a point of a view goes to the nearest registered handler.
+// registers) and for a finger: a gesture at a point of a view goes to the nearest registered handler, a
+// tap to the nearest view with a TapGestureRecognizer if that is nearer.
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -16,6 +17,19 @@ namespace StandInPlatform {
         }
         public void UnregisterGestureHandler(View view) {
             Handlers.Remove(view);
+        }
+    }
+
+    // A renderer's own tap: fires the view's single-tap recognizers.
+    class TapRecognizers : IGestureHandler {
+        readonly View view;
+        public TapRecognizers(View view) {
+            this.view = view;
+        }
+        public bool HandleGesture(Gesture gesture, GestureData data) {
+            foreach(TapGestureRecognizer tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired == 1).ToList())
+                tap.SendTapped(view);
+            return true;
         }
     }
 
@@ -38,7 +52,7 @@ namespace StandInPlatform {
 
         // A tap is one Ended event; other gestures are Started, Changed, Ended. True if any was handled.
         static bool Send(View view, Point point, Gesture gesture, Func<Point, int, GestureData> create, int count) {
-            IGestureHandler handler = Find(ref view, ref point);
+            IGestureHandler handler = Find(ref view, ref point, gesture == Gesture.SingleTap);
             if(handler == null) return false;
             bool handled = false;
             for(int i = 0; i < count; i++) {
@@ -51,9 +65,9 @@ namespace StandInPlatform {
         }
 
         // The finger lands on the topmost visible descendant under the point; from there the gesture goes up
-        // to the nearest view with a handler, the point moving into that view's coordinates (a ScrollView
-        // shows its content shifted by its scroll position).
-        static IGestureHandler Find(ref View view, ref Point point) {
+        // to the nearest view with a handler (or, for a tap, with a tap recognizer), the point moving into
+        // that view's coordinates (a ScrollView shows its content shifted by its scroll position).
+        static IGestureHandler Find(ref View view, ref Point point, bool tap) {
             Start();
             for(View child = view; child != null; ) {
                 view = child;
@@ -72,6 +86,10 @@ namespace StandInPlatform {
                 if(element is View current && Gestures.Handlers.TryGetValue(current, out handler)) {
                     view = current;
                     return handler;
+                }
+                if(tap && element is View tapped && tapped.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.NumberOfTapsRequired == 1)) {
+                    view = tapped;
+                    return new TapRecognizers(tapped);
                 }
                 if(element is VisualElement visual) point = new Point(point.X + visual.Bounds.X, point.Y + visual.Bounds.Y);
                 if(element.Parent is ScrollView scroll) point = new Point(point.X - scroll.ScrollX, point.Y - scroll.ScrollY);

@@ -23,9 +23,13 @@ namespace StandInPlatform {
 
     public static partial class Platform {
         static bool started;
+        internal static readonly MainThread MainThread = new MainThread();
         static readonly ConditionalWeakTable<Element, object> attached = new ConditionalWeakTable<Element, object>();
 
+        // Makes the calling thread the app's main thread and runs what other threads posted to it.
         public static void Start() {
+            MainThread.Claim();
+            MainThread.RunUntil(() => false, 0);
             if(started) return;
             started = true;
             Device.PlatformServices = new StandInServices();
@@ -40,8 +44,16 @@ namespace StandInPlatform {
             page.Layout(new Rectangle(0, 0, width, height));
         }
 
+        // Runs what other threads post to the main thread until done() holds or the timeout passes;
+        // true if it holds.
+        public static bool RunUntil(Func<bool> done, int timeoutMilliseconds = 3000) {
+            Start();
+            return MainThread.RunUntil(done, timeoutMilliseconds);
+        }
+
         // A finger scrolls the view (within its content); Scrolled is raised.
         public static void Scroll(ScrollView view, double y) {
+            Start();
             ScrollTo(view, view.ScrollX, y);
         }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Xamarin.Forms platform (Device.PlatformServices and the DependencyService
-// registrations a real platform makes). No renderer runs here: leaf views are measured plainly.
+// registrations a real platform makes) and the app's main thread. No renderer runs here: leaf views
+// are measured plainly.
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,10 +16,13 @@ using Xamarin.Forms.Internals;
 
 namespace StandInPlatform {
     class StandInServices : IPlatformServices {
-        public bool IsInvokeRequired { get { return false; } }
+        public bool IsInvokeRequired { get { return Thread.CurrentThread != Platform.MainThread.Thread; } }
         public string RuntimePlatform { get { return "StandIn"; } }
         public OSAppTheme RequestedTheme { get { return OSAppTheme.Light; } }
-        public void BeginInvokeOnMainThread(Action action) { action(); }
+        public void BeginInvokeOnMainThread(Action action) {
+            if(IsInvokeRequired) Platform.MainThread.Post(s => action(), null);
+            else action();
+        }
         public Ticker CreateTicker() { return new ImmediateTicker(); }
         public Assembly[] GetAssemblies() { return AppDomain.CurrentDomain.GetAssemblies(); }
         public string GetHash(string input) { return GetMD5Hash(input); }
@@ -29,7 +34,7 @@ namespace StandInPlatform {
         public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) { return namedSizes[(int)size]; }
         public Color GetNamedColor(string name) { return Color.Default; }
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) { throw new NotSupportedException(); }
-        public IIsolatedStorageFile GetUserStoreForApplication() { throw new NotSupportedException(); }
+        public IIsolatedStorageFile GetUserStoreForApplication() { return new FolderStore(Path.Combine(Path.GetTempPath(), "StandInPlatform")); }
         public void OpenUriAction(Uri uri) { throw new NotSupportedException(); }
         public void QuitApplication() { }
         public void StartTimer(TimeSpan interval, Func<bool> callback) {
@@ -68,6 +73,40 @@ namespace StandInPlatform {
             }
             return new Size(width + padding, count * fontSize * 1.3 + 4 + padding);
         }
+    }
+
+    // The app's main thread: what is posted to it waits until that thread runs it.
+    class MainThread : SynchronizationContext {
+        readonly BlockingCollection<Action> posted = new BlockingCollection<Action>();
+        public Thread Thread { get; private set; }
+        public void Claim() {
+            Thread = Thread.CurrentThread;
+            SetSynchronizationContext(this);
+        }
+        public override void Post(SendOrPostCallback callback, object state) { posted.Add(() => callback(state)); }
+        public bool RunUntil(Func<bool> done, int timeoutMilliseconds) {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Action action;
+            while(!done() && posted.TryTake(out action, Math.Max(0, timeoutMilliseconds - (int)watch.ElapsedMilliseconds)))
+                action();
+            return done();
+        }
+    }
+
+    // The app's store: files under a folder.
+    class FolderStore : IIsolatedStorageFile {
+        readonly string folder;
+        public FolderStore(string folder) {
+            this.folder = folder;
+            Directory.CreateDirectory(folder);
+        }
+        string Full(string path) { return Path.Combine(folder, path); }
+        public Task CreateDirectoryAsync(string path) { return Task.FromResult(Directory.CreateDirectory(Full(path))); }
+        public Task<bool> GetDirectoryExistsAsync(string path) { return Task.FromResult(Directory.Exists(Full(path))); }
+        public Task<bool> GetFileExistsAsync(string path) { return Task.FromResult(File.Exists(Full(path))); }
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) { return Task.FromResult((DateTimeOffset)File.GetLastWriteTime(Full(path))); }
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) { return OpenFileAsync(path, mode, access, FileShare.Read); }
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) { return Task.FromResult((Stream)new FileStream(Full(path), mode, access, share)); }
     }
 
     // Animations finish at once: there is no frame loop here.
