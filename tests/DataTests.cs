@@ -133,4 +133,17 @@ public class DataTests {
         name.AutoFilterValue = "%b";
         Assert.Equal("ab,bb", Rows(grid, "Name"));
     }
+
+    [Fact]
+    public void ReusedFilterEditorFitsItsNewColumnOnly() {
+        var first = new SwitchColumn { FieldName = "Active" };
+        var second = new SwitchColumn { FieldName = "Active" };
+        var check = (CheckBaseEdit)ColumnAutoFilterEditorFactory.Create(first);
+        Assert.Same(check, ColumnAutoFilterEditorFactory.ResetCellSettings(check, second));
+        check.CheckEdit.IsChecked = true;
+        Assert.Null(first.AutoFilterValue);
+        Assert.Equal(true, second.AutoFilterValue);
+        Assert.IsType<TextBaseEdit>(ColumnAutoFilterEditorFactory.ResetCellSettings(check, new NumberColumn { FieldName = "Qty" }));
+        Assert.IsType<PickerBaseEdit>(ColumnAutoFilterEditorFactory.ResetCellSettings(check, new PickerColumn { FieldName = "Qty" }));
+    }
 }

@@ -163,4 +163,25 @@ public class EditingTests {
         Assert.Equal("walnut", stock[0].Note);
         Assert.Equal(new[] { "walnut" }, RowTexts(grid, 0));
     }
+    // One cell that is no editor: a summary cell.
+    class SummaryCellProvider : IRowContentProvider {
+        public int CellsCount { get { return 1; } }
+        public void RegisterDelegate(IRowContentProviderDelegate rowDelegate) { }
+        public double GetRowHeight(int rowHandle) { return 40; }
+        public double GetCellWidth(int cellIndex) { return 100; }
+        public BaseCellView CreateView(int cellIndex) { return new TotalSummaryView(new LabelControl()); }
+        public void UpdateCellView(BaseCellView cellView, int rowHandle, int cellIndex) { }
+    }
+    [Fact]
+    public void EditRowRebuildsCellsThatAreNoEditorsAndDateEditorsTakeACommandFirst() {
+        Forms.Init();
+        var editRow = new EditRowContainer(new SummaryCellProvider(), 0, null, 0);
+        ((IRowContentProviderDelegate)editRow).ContentInvalidated(true, true);
+        Assert.IsType<TotalSummaryView>(Find<BaseCellView>(editRow).Single());
+        var command = new Command(() => { });
+        foreach(IBaseEdit edit in new IBaseEdit[] { new DateBaseEdit(), new DXDateBaseEdit() }) {
+            edit.EditValueChangedCommand = command;
+            Assert.Same(command, edit.EditValueChangedCommand);
+        }
+    }
 }

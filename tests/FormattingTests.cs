@@ -80,5 +80,13 @@ namespace DevExpress.Mobile.DataGrid.Tests {
             Assert.Equal(new[] { "Tea.Name", "Tea.Price", "Tea.Cost", "Oil.Name" }.OrderBy(k => k),
                 cells.Where(p => p.Value.BackgroundColor == Color.Red).Select(p => p.Key).OrderBy(k => k));
         }
+        [Fact]
+        public void CellOfAGridWithoutVisibleColumnsGetsNoFormat() {
+            Forms.Init();
+            var engine = new ConditionalFormattingEngine(new GridControl());
+            var cell = new CellView() { CellData = new CellData(new CellIndex(0, "Price"), 150) };
+            Assert.False(engine.ApplyConditionalFormatting(cell));
+            Assert.False(engine.SupportsFontConditionalFormatting(cell));
+        }
     }
 }

@@ -136,6 +136,22 @@ public class ViewTests {
         lock(threads) Assert.All(threads, thread => Assert.Equal(Thread.CurrentThread, thread));
     }
     [Fact]
+    public void SummaryCellBoundElsewhereNoLongerHearsItsOldItem() {
+        Forms.Init();
+        var label = new LabelControl();
+        var old = new TotalSummaryItemData(new GridColumnSummary { FieldName = "Price", Type = DevExpress.XtraExport.Helpers.SummaryItemType.Sum }, null);
+        var view = new TotalSummaryView(label) { BindingContext = old };
+        view.BindingContext = "other";
+        old.SummaryText = "Sum=1";
+        Assert.Equal(" ", label.Text);
+    }
+    [Fact]
+    public void ResetDisplayCellOfAnotherKindIsLeftAsItIs() {
+        var cell = new LabelBaseEdit();
+        ColumnCellFactory.ResetCellSettings(cell, new SwitchColumn { FieldName = "Active" });
+        Assert.Null(cell.Column);
+    }
+    [Fact]
     public void ImageUrlShowsInItsCell() {
         Forms.Init();
         var grid = new GridControl { ItemsSource = new[] { new { Photo = "https://example.com/desk.jpg" } }.ToList() };

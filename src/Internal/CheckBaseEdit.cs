@@ -29,6 +29,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         public bool IsReadOnly { get; set; }
         public bool IsThreeState { get; set; }
         public SwitchColumn Column { get; set; }
+        internal EventHandler AutoFilterHandler { get; set; }
         public CheckBaseEdit() {
             this.IsReadOnly = false;
             this.IsThreeState = false;

@@ -32,14 +32,14 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             Result = CreateTextEditor(column);
         }
         void IGridColumnVisitor.Visit(NumberColumn column) {
-            // This branch does not check the cell type. A reused cell of another type becomes
-            // null, and editor.Column then throws.
+            CheckCellTypeHelper.CheckCellType(ref cell, typeof(TextBaseEdit));
             var editor = cell != null ? cell as TextBaseEdit : new TextBaseEdit();
             editor.Column = column;
             editor.Editor.TextChangedCommand = new ApplyAutoFilterCommand(column);
             Result = editor;
         }
         void IGridColumnVisitor.Visit(PickerColumn column) {
+            CheckCellTypeHelper.CheckCellType(ref cell, typeof(PickerBaseEdit));
             var editor = cell != null ? cell as PickerBaseEdit : new PickerBaseEdit();
             editor.Column = column;
             // Adds an item to the list that means no filter on this column.
@@ -87,10 +87,12 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             editor.Column = column as SwitchColumn;
             // The third state stands for no filter on the column.
             editor.IsThreeState = true;
+            // A reused cell drops the handler of the column it had, so a toggle filters only this
+            // column.
+            editor.CheckEdit.CheckedChanged -= editor.AutoFilterHandler;
             editor.CheckEdit.IsChecked = null;
-            // A new handler is added each time this runs, including on a reused cell, and handlers
-            // added earlier stay attached.
-            editor.CheckEdit.CheckedChanged += (s, e) => OnEditorCheckedIndexChanged(editor, new ApplyAutoFilterCommand(column));
+            editor.AutoFilterHandler = (s, e) => OnEditorCheckedIndexChanged(editor, new ApplyAutoFilterCommand(column));
+            editor.CheckEdit.CheckedChanged += editor.AutoFilterHandler;
             return editor;
         }
         void OnEditorCheckedIndexChanged(IBaseEdit editor, ApplyAutoFilterCommand command) {

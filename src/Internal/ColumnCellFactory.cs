@@ -19,11 +19,11 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             ResetCellSettings(cell, column, false);
         }
         /// <summary>
-        /// useFormEditorsFont is not passed to the factory here, so the font flag from the last
-        /// Create call is applied.
+        /// A cell of another type than the column's is left as it is.
         /// </summary>
         public static void ResetCellSettings(IBaseEdit cell, GridColumn column, bool useFormEditorsFont) {
             factory.Cell = cell;
+            factory.UseFormEditorsFont = useFormEditorsFont;
             column.Visit(factory);
             // Cell and Result are cleared after each reset so that a later Create does not reuse
             // this cell.
@@ -34,9 +34,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         bool UseFormEditorsFont { get; set; }
         IBaseEdit Cell { get; set; }
         void IGridColumnVisitor.Visit(SwitchColumn column) {
-            // This factory does not check the cell type. A reused cell of another type becomes
-            // null, and the next line throws.
-            var result = Cell != null ? Cell as CheckBaseEdit : new CheckBaseEdit();
+            var result = Cell as CheckBaseEdit ?? new CheckBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             // Switches are shown but cannot be toggled in display cells.
             result.IsReadOnly = true;
@@ -44,13 +42,13 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             Result = result;
         }
         void IGridColumnVisitor.Visit(TextColumn column) {
-            var result = Cell != null ? Cell as LabelBaseEdit : new LabelBaseEdit();
+            var result = Cell as LabelBaseEdit ?? new LabelBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             result.Column = column;
             Result = result;
         }
         void IGridColumnVisitor.Visit(NumberColumn column) {
-            var result = Cell != null ? Cell as LabelBaseEdit : new LabelBaseEdit();
+            var result = Cell as LabelBaseEdit ?? new LabelBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             result.Column = column;
             // Numbers, lookups and dates are kept to one line.
@@ -58,27 +56,27 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             Result = result;
         }
         void IGridColumnVisitor.Visit(PickerColumn column) {
-            var result = Cell != null ? Cell as LookupLabelBaseEdit : new LookupLabelBaseEdit();
+            var result = Cell as LookupLabelBaseEdit ?? new LookupLabelBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             result.Column = column;
             result.LineBreakMode = LineBreakMode.NoWrap;
             Result = result;
         }
         void IGridColumnVisitor.Visit(TemplateColumn column) {
-            var result = Cell != null ? Cell as TemplateBaseEdit : new TemplateBaseEdit();
+            var result = Cell as TemplateBaseEdit ?? new TemplateBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             result.Column = column;
             Result = result;
         }
         void IGridColumnVisitor.Visit(DateColumn column) {
-            var result = Cell != null ? Cell as LabelBaseEdit : new LabelBaseEdit();
+            var result = Cell as LabelBaseEdit ?? new LabelBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             result.Column = column;
             result.LineBreakMode = LineBreakMode.NoWrap;
             Result = result;
         }
         void IGridColumnVisitor.Visit(ImageColumn column) {
-            var result = Cell != null ? Cell as ImageBaseEdit : new ImageBaseEdit();
+            var result = Cell as ImageBaseEdit ?? new ImageBaseEdit();
             ((IBaseEdit)result).UseFormEditorsFont = factory.UseFormEditorsFont;
             result.Column = column;
             result.Aspect = Aspect.AspectFit;

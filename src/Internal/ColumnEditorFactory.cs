@@ -23,12 +23,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             ResetCellSettings(cell, column, false);
         }
 
-        /// <summary>
-        /// As in ColumnCellFactory, useFormEditorsFont is not passed on, so the font flag from the
-        /// previous Create call is applied.
-        /// </summary>
         public static void ResetCellSettings(IBaseEdit cell, GridColumn column, bool useFormEditorsFont) {
             factory.cell = cell;
+            factory.UseFormEditorsFont = useFormEditorsFont;
             column.Visit(factory);
             factory.cell = null;
             factory.Result = null;

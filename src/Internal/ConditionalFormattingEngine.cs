@@ -38,7 +38,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
         public bool SupportsFontConditionalFormatting(CellView cell) {
             IList<FormatConditionBase> conditions = CalculateFinalConditionsList(cell);
-            if(conditions.Count <= 0)
+            if(conditions == null || conditions.Count <= 0)
                 return false;
             ConditionalFormatFontAttributesUsageCalculator calculator = new ConditionalFormatFontAttributesUsageCalculator();
             foreach (FormatConditionBase item in conditions) {
@@ -72,7 +72,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         public bool ApplyConditionalFormatting(CellView cell) {
             IList<FormatConditionBase> conditions = CalculateFinalConditionsList(cell);
 
-            if(conditions.Count <= 0)
+            if(conditions == null || conditions.Count <= 0)
                 return false;
             
             // The first matching condition wins and only its format is applied, so list order

@@ -19,7 +19,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             }
         }
 
-        ICommand IBaseEdit.EditValueChangedCommand { get { return editor.DateChangedCommand; } set { editor.DateChangedCommand = value; } }
+        ICommand IBaseEdit.EditValueChangedCommand { get { return Editor.DateChangedCommand; } set { Editor.DateChangedCommand = value; } }
         public GridColumn Column { get; set; }
         Color IBaseEdit.FontColor { get { return Color.Default; } set { } }
         Color IBaseEdit.BackgroundColor { get { return ((VisualElement)Editor).BackgroundColor; } set { ((VisualElement)Editor).BackgroundColor = value; } }

@@ -93,10 +93,8 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 
 		protected override void UnsubscribeCellsEvents() {
 			base.UnsubscribeCellsEvents();
-			foreach (CellView item in Cells) {
-				if (item != null) {
-					item.Editor.IsFocusedChanged -= OnCellIsFocusedChanged;
-				}
+			foreach (BaseCellView item in Cells) {
+				UnsubscribeCellView(item);
 			}
 		}
 		public void TakeInput() {

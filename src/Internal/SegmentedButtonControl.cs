@@ -51,13 +51,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             // nothing is indexed.
             if(CheckedButtonIndex >= Buttons.Count)
                 CheckedButtonIndex = 0;
-            if(Buttons.Count > 0 && !Buttons[CheckedButtonIndex].IsChecked) {
-                // The handler is detached so this flag change is not read back as a user check,
-                // which would set CheckedButtonIndex again.
-                buttons.ItemPropertyChanged -= OnButtonPropertyChanged;
-                Buttons[CheckedButtonIndex].IsChecked = true;
-                buttons.ItemPropertyChanged += OnButtonPropertyChanged;
-            }
+            // Only the button at CheckedButtonIndex stays checked, also after an insert before it or
+            // the add of a checked button.
+            UpdateButtonsCheckedState();
         }
         void OnButtonPropertyChanged(object sender, PropertyChangedEventArgs e) {
             SegmentedButton button = (SegmentedButton)sender;

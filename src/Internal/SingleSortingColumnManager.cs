@@ -33,7 +33,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                         column.SortIndex = -1;
                         column.SortOrder = DevExpress.Data.ColumnSortOrder.None;
                     }
-                    else column.SortIndex = 1;
+                    else column.SortIndex = 0;
                 }
                 IsProcessing = false;
             }

@@ -48,8 +48,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         async void CalculateSummary() {
             // Each request takes a new version. A result whose version has been overtaken by a
             // later request is dropped, so a slow, stale calculation cannot overwrite newer text.
-            Interlocked.Add(ref version, 1);
-            int localVersion = version;
+            int localVersion = Interlocked.Increment(ref version);
             if(disconnected) return;
 
             object summaryResult = null;

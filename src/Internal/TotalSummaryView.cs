@@ -11,7 +11,10 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 		}
 		protected override void OnBindingContextChanged() {
 			base.OnBindingContextChanged();
-			// For any other kind of context this is null and the label keeps its previous text.
+			// The previous item is no longer heard. For any other kind of context this is null and
+			// the label keeps its previous text.
+			if (ItemData != null)
+				ItemData.PropertyChanged -= OnItemDataPropertyChanged;
 			ItemData = BindingContext as TotalSummaryItemData;
 			if (ItemData != null) {
 				ItemData.PropertyChanged += OnItemDataPropertyChanged;
@@ -20,9 +23,9 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 		}
 		void OnItemDataPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
 			// The label update is queued rather than run inside the PropertyChanged call. It reads
-			// ItemData when it runs, so it shows the text current at that moment.
+			// ItemData when it runs, so it shows the text current at that moment, if there is an item.
 			ActionDispatcher.BackgroudDispatcher.Equeue(() => {
-				if (e.PropertyName == "SummaryText") {
+				if (e.PropertyName == "SummaryText" && ItemData != null) {
 					string text = ItemData.SummaryText;
 					InternalLabel.LabelText = text;
 				}

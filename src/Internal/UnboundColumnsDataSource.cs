@@ -49,10 +49,11 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                 // Handlers are detached from the old source before the swap, so the old source can
                 // no longer raise events through this wrapper.
                 UnsubscribeDataSourceEvents();
+                // The selection is read from the old source before the swap, so the new source
+                // keeps the current selection (the first source keeps its own).
+                int selectedRow = dataSource != null ? SelectedRow : value.SelectedRow;
                 dataSource = value;
-                // The selection is copied over before the swap is finished. The getter reads from
-                // the current inner source, so the new source keeps the current selection.
-                dataSource.SelectedRow = SelectedRow;
+                dataSource.SelectedRow = selectedRow;
                 SubscribeDataSourceEvents();
                 ResetValuesCache();
             }
