@@ -6,10 +6,10 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                 if(string.IsNullOrEmpty(displayFormat))
                     if(provider == null || !provider.CanCustomize)
                         return value;
-                string value2 = DisplayTextHelper.Instance.GetDisplayText(displayFormat, value);
+                string displayText = DisplayTextHelper.Instance.GetDisplayText(displayFormat, value);
                 if(provider == null || !provider.CanCustomize)
-                    return value2;
-                return provider.Customize(value, value2, rowHandle, fieldName);
+                    return displayText;
+                return provider.Customize(value, displayText, rowHandle, fieldName);
             }
             catch {
                 // If formatting or customizing throws, the raw value is returned instead.

@@ -10,7 +10,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
     /// </summary>
     public class GroupRowImplementer : DataRowImplementer, IGroupRow<DataRowImplementer> {
         List<DataRowImplementer> children;
-        public GroupRowImplementer(GridControl gridView, int handle) : base(gridView, handle, -1) {
+        public GroupRowImplementer(GridControl grid, int handle) : base(grid, handle, -1) {
             this.children = new List<DataRowImplementer>();
         }
         public bool IsCollapsed { get { return grid.IsGroupCollapsed(rowCore); } }

@@ -7,10 +7,10 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         /// Returns null when no hit-test accessor is found for the view.
         /// </summary>
         public static GridHitInfo GetHitInfo(GridControl grid, View affectedView, Point location) {
-            IHitTestAccess tets = grid.FindHitTestAccessor(affectedView);
-            if(tets == null)
+            IHitTestAccess hitTestAccessor = grid.FindHitTestAccessor(affectedView);
+            if(hitTestAccessor == null)
                 return null;
-            return tets.HitTest(location);
+            return hitTestAccessor.HitTest(location);
         }
 
     }

@@ -33,7 +33,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             loadMoreText = new LabelControl() {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Center,
-                LabelText = SetText()
+                LabelText = GetText()
             };
             // Star rows and columns on each side center the indicator (column 1) and label (column
             // 2) in the middle row.
@@ -55,7 +55,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                 Content = grid
             };
         }
-        string SetText() {
+        string GetText() {
             string text = GridLocalizer.GetString(GridStringId.LoadMore_Row_Label);
             // Adds "..." only when the localized string does not already end with it, so it is
             // never doubled.

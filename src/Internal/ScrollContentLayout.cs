@@ -140,7 +140,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 			public Size CalculateBoundsAndSetLocations(Size viewSize) {
 				double height = 0;
 				double width = 0;
-                LoadMoreScrollElement laodMore = null;
+                LoadMoreScrollElement loadMore = null;
 				foreach(var e in elements) {
 					// Only Fill elements set the height, and they overlap from the top, so the
 					// tallest one wins.
@@ -151,12 +151,12 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 					if(width < e.Bounds.Width)
 						width = e.Bounds.Width;
 					if(e is LoadMoreScrollElement)
-                        laodMore = (LoadMoreScrollElement)e;
+                        loadMore = (LoadMoreScrollElement)e;
 				}
 
-                if(laodMore != null) {
-                    if(laodMore.ShowLoadMore) {
-                        height = LocateLoadMore(laodMore, viewSize, height);
+                if(loadMore != null) {
+                    if(loadMore.ShowLoadMore) {
+                        height = LocateLoadMore(loadMore, viewSize, height);
 					}
 				}
 				ContentSize = new Size(width, height);

@@ -15,11 +15,11 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             // header is hit there, the whole hit is dropped.
             if(info != null && info.GridElementType == GridElementType.GroupRow) {
                 Point point = new Point(info.Location.X, headerContainer.Bounds.Y);
-                GridHitInfo oldHitInfo = ((IHitTestAccess)headerContainer).HitTest(point);
-                if (oldHitInfo == null) {
+                GridHitInfo headerHitInfo = ((IHitTestAccess)headerContainer).HitTest(point);
+                if (headerHitInfo == null) {
                     return null;
                 }
-                return new GridHitInfo(info.RelativeView, info.Location, info.RowHandle, oldHitInfo.CellInfo, info.RowContainer, info.GridElementType);
+                return new GridHitInfo(info.RelativeView, info.Location, info.RowHandle, headerHitInfo.CellInfo, info.RowContainer, info.GridElementType);
             }
             return info;
         }

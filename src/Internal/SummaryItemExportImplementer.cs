@@ -8,7 +8,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
     /// once, in the constructor.
     /// </summary>
     class SummaryItemExportImplementer : ISummaryItemEx {
-        GridControl gridView;
+        GridControl grid;
         GridColumnSummary gridSummaryItem;
         /// <summary>
         /// Built once for the type. A SummaryType missing from this table makes the constructor
@@ -26,8 +26,8 @@ namespace DevExpress.Mobile.DataGrid.Internal {
                 {SummaryType.Custom, SummaryItemType.Custom}
             };
         }
-        public SummaryItemExportImplementer(GridColumnSummary item, string columnCaption, GridControl gridView) {
-            this.gridView = gridView;
+        public SummaryItemExportImplementer(GridColumnSummary item, string columnCaption, GridControl grid) {
+            this.grid = grid;
             this.gridSummaryItem = item;
             ShowInColumnFooterName = columnCaption;
             DisplayFormat = gridSummaryItem.DisplayFormat;
@@ -45,7 +45,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         /// display format. Returns null when nothing matches.
         /// </summary>
         public object GetSummaryValueByGroupId(int groupId) {
-            foreach(GridColumnSummary summaryItem in gridView.GetGroupInfo(groupId).Summaries) {
+            foreach(GridColumnSummary summaryItem in grid.GetGroupInfo(groupId).Summaries) {
                 if(summaryItem.FieldName == FieldName && summaryItem.Type == gridSummaryItem.Type && summaryItem.DisplayFormat == DisplayFormat)
                     return summaryItem.SummaryValue;
             }
