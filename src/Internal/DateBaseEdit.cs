@@ -81,7 +81,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 
         ICommand IBaseEdit.EditValueChangedCommand { get { return Editor.DateChangedCommand; } set { Editor.DateChangedCommand = value; } }
         Color IBaseEdit.FontColor { get { return Color.Default; } set { } }
-        Color IBaseEdit.BackgroundColor { get { return ((VisualElement)Editor).BackgroundColor; } set { ((VisualElement)Editor).BackgroundColor = value; } }
+        Color IBaseEdit.BackgroundColor { get { return Editor.BackgroundColor; } set { Editor.BackgroundColor = value; } }
         View IBaseEdit.Editor { get { return Editor; } }
         bool IBaseEdit.UseFormEditorsFont { get; set; }
         /// <summary>
@@ -90,12 +90,12 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         /// </summary>
         object IBaseEdit.EditValue { get { return Editor.Date; } set { Editor.Date = Convert.ToDateTime(value); } }
         bool IBaseEdit.IsFocused {
-            get { return ((VisualElement)Editor).IsFocused; }
+            get { return Editor.IsFocused; }
             set {
                 if(value)
-                    ((VisualElement)Editor).Focus();
+                    Editor.Focus();
                 else
-                    ((VisualElement)Editor).Unfocus();
+                    Editor.Unfocus();
             }
         }
         public event EventHandler IsFocusedChanged;

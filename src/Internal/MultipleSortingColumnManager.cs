@@ -34,7 +34,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             if(sortedColumns.Count == 0) return null;
             SortDescriptor<IRowData> comparer = sortedColumns[0].SortComparer;
             // The lowest index is the primary key; each later column only breaks ties.
-            for(int i = 1; i < sortedColumns.Count; i++) comparer = (SortDescriptor<IRowData>)comparer.ThenBy(sortedColumns[i].SortComparer);
+            for(int i = 1; i < sortedColumns.Count; i++) comparer = comparer.ThenBy(sortedColumns[i].SortComparer);
             return comparer;
         }
         protected override void SortOrderChanged(GridColumn sender, DevExpress.Data.ColumnSortOrder sortOrder) {

@@ -25,7 +25,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
     public class RowsScrollElement : ScrollElement {
         readonly RowsLayout rowsLayout;
         public override View View { get { return rowsLayout; } }
-        public override Size Bounds { get { return ((IRowsLayout)rowsLayout).ContentSize; } }
+        public override Size Bounds { get { return rowsLayout.ContentSize; } }
         public RowsScrollElement(RowsLayout rowsLayout, LayoutAlignment alignment)
             : base(alignment) {
             this.rowsLayout = rowsLayout;

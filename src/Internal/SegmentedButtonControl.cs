@@ -70,8 +70,8 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             // The handler is detached so that rewriting every flag does not feed back into
             // CheckedButtonIndex.
             buttons.ItemPropertyChanged -= OnButtonPropertyChanged;
-            for (int i = Buttons.Count, j = 0; j < i; j++)
-                Buttons[j].IsChecked = j == CheckedButtonIndex;
+            for(int i = 0; i < Buttons.Count; i++)
+                Buttons[i].IsChecked = i == CheckedButtonIndex;
             buttons.ItemPropertyChanged += OnButtonPropertyChanged;
         }
         public void SetNativeCallback(ISegmentedControlNativeCallback value) {

@@ -26,8 +26,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
 			// ItemData when it runs, so it shows the text current at that moment, if there is an item.
 			ActionDispatcher.BackgroudDispatcher.Equeue(() => {
 				if (e.PropertyName == "SummaryText" && ItemData != null) {
-					string text = ItemData.SummaryText;
-					InternalLabel.LabelText = text;
+					InternalLabel.LabelText = ItemData.SummaryText;
 				}
 			});
 		}

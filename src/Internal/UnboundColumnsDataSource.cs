@@ -345,8 +345,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
         void PopulateUnboundColumnValues<T>(Func<IRowData, object> unboundField, int[] rowHandles, T[] values) {
             IRowData row = null;            
-            var rowHandlesCount = rowHandles.Length;
-            for(var i = 0; i < rowHandlesCount; i++) {
+            for(var i = 0; i < rowHandles.Length; i++) {
                 row = GetRow(rowHandles[i], row);
                 // The cast throws if an unbound getter returns a type other than T. A null value
                 // also throws when T is a non-nullable value type.
@@ -355,17 +354,16 @@ namespace DevExpress.Mobile.DataGrid.Internal {
         }
         void PopulateBoundColumnValues<T>(int[] rowHandles, string fieldName, T[] values, IFieldValueVisitor fieldValueVisitor) {
             IRowData row = null;            
-            var rowHandlesCount = rowHandles.Length;
             // In DisplayText sort mode, rows are compared by their formatted text rather than the
             // raw field value. In that case T must accept the formatted value.
             if((fieldValueVisitor != null) && (fieldValueVisitor.ActualSortMode == DevExpress.Data.ColumnSortMode.DisplayText)) {
-                for(var i = 0; i < rowHandlesCount; i++) {
+                for(var i = 0; i < rowHandles.Length; i++) {
                     row = GetRow(rowHandles[i], row);
                     values[i] = (T)fieldValueVisitor.GetFormattedFieldValue(row);
                 }
             }
             else {
-                for(var i = 0; i < rowHandlesCount; i++) {
+                for(var i = 0; i < rowHandles.Length; i++) {
                     row = GetRow(rowHandles[i], row);
                     values[i] = row.GetFieldValueGeneric<T>(fieldName);
                 }
