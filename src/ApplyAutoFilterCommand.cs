@@ -14,7 +14,7 @@ namespace DevExpress.Mobile.DataGrid {
         public bool CanExecute(object isComplete){
             // isComplete is read only when updates aren't immediate, and must then be a bool; null
             // throws.
-            return column.AllowAutoFilter && (column.ImmediateUpdateAutoFilter || !column.ImmediateUpdateAutoFilter && (bool)isComplete);
+            return column.AllowAutoFilter && (column.ImmediateUpdateAutoFilter || (bool)isComplete);
         }
         public void Execute(object value) {
             // Empty text becomes null, so clearing the box removes the filter.

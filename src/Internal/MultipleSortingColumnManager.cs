@@ -20,7 +20,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             int sortIndex = 0;
             foreach(GridColumn column in Columns) {
                 if(column.SortIndex != -1 && column.SortOrder != DevExpress.Data.ColumnSortOrder.None) {
-                    if(exceptColumns == null || exceptColumns != null && !exceptColumns.Contains(column)) {
+                    if(exceptColumns == null || !exceptColumns.Contains(column)) {
                         column.SetInternalSortSettings(sortIndex, column.SortOrder);
                         sortIndex++;
                     }

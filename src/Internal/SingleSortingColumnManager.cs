@@ -17,7 +17,7 @@ namespace DevExpress.Mobile.DataGrid.Internal {
             GridColumn sortedColumn = null;
             foreach(GridColumn column in Columns) {
                 if(column.SortIndex != -1 && column.SortOrder != DevExpress.Data.ColumnSortOrder.None) {
-                    if(sortedColumn == null || sortedColumn != null && column.SortIndex <= sortedColumn.SortIndex) sortedColumn = column;
+                    if(sortedColumn == null || column.SortIndex <= sortedColumn.SortIndex) sortedColumn = column;
                 }
             }
             return sortedColumn;
